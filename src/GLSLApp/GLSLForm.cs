@@ -21,7 +21,7 @@ namespace GLSLApp {
 				m_view.Paint += new System.Windows.Forms.PaintEventHandler(GLSLForm_Paint);
 				splitContainer1.Panel1.Controls.Add(m_view);
 				
-				GLSLMain* pMem = (GLSLMain*)GLSLMain.Allocate(24u);
+				GLSLMain* pMem = (GLSLMain*)GLSLMain.Allocate((uint)sizeof(GLSLMain));
 				GLSLMain* pGL = null;
 				bool constructed = false;
 				try {
@@ -118,6 +118,16 @@ namespace GLSLApp {
 				System.Drawing.Size sz1 = m_view.ClientSize;
 				System.Drawing.Size sz2 = sz1;
 				m_pGL->Draw(sz2.Width, sz2.Height);
+			}
+		}
+
+		private unsafe void ReleaseResources() {
+			if (components != null)
+				components.Dispose();
+			if (m_pGL != null) {
+				GLSLMain.Destruct(m_pGL);
+				GLSLMain.Free(m_pGL);
+				m_pGL = null;
 			}
 		}
 

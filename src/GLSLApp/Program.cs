@@ -1,0 +1,10 @@
+namespace GLSLApp {
+
+	internal static class Program {
+
+		[System.STAThread]
+		private static void Main() {
+			System.Windows.Forms.Application.Run(new GLSLForm());
+		}
+	}
+}

@@ -42,4 +42,37 @@ public class GLSLFormTests {
 			Assert.Equal(Color.FromArgb(0, 0, 0), Pixel(form, 0.05, 0.05));
 		}
 	}
+
+	[Fact]
+	public void GridEditRedrawsWithNewColourPlaceAndSize() {
+		using (GLSLForm form = Start()) {
+			PropertyGrid grid = (PropertyGrid)Split(form).Panel2.Controls[0];
+			object property = grid.SelectedObject;
+			property.GetType().GetProperty("FaceColor").SetValue(property, Color.FromArgb(255, 128, 0));
+			property.GetType().GetProperty("Position").SetValue(property, new Point(50, 0));
+			property.GetType().GetProperty("Size").SetValue(property, 0.5f);
+			typeof(PropertyGrid).GetMethod("OnPropertyValueChanged", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+				.Invoke(grid, new object[] { new PropertyValueChangedEventArgs(grid.SelectedGridItem, null) });
+			Pump();
+			Assert.Equal(Color.FromArgb(255, 128, 0), Pixel(form, 0.75, 0.5));
+			Assert.Equal(Color.FromArgb(0, 0, 0), Pixel(form, 0.6, 0.5));
+		}
+	}
+
+	[Fact]
+	public void ResizeKeepsTheSquareInTheViewsNewCentre() {
+		using (GLSLForm form = Start()) {
+			form.ClientSize = new Size(900, 600);
+			Pump();
+			Assert.Equal(Color.FromArgb(255, 0, 0), Pixel(form, 0.5, 0.5));
+			Assert.Equal(Color.FromArgb(0, 0, 0), Pixel(form, 0.2, 0.2));
+		}
+	}
+
+	[Fact]
+	public void CloseDisposesTheForm() {
+		GLSLForm form = Start();
+		form.Close();
+		Assert.True(form.IsDisposed);
+	}
 }

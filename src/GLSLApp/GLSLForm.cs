@@ -96,28 +96,24 @@ namespace GLSLApp {
 
 		private unsafe void GLSLForm_Paint(object sender, System.Windows.Forms.PaintEventArgs e) {
 			if (m_pGL != null) {
-				System.Drawing.Size sz1 = m_view.ClientSize;
-				System.Drawing.Size sz2 = sz1;
-				m_pGL->Draw(sz2.Width, sz2.Height);
+				System.Drawing.Size sz = m_view.ClientSize;
+				m_pGL->Draw(sz.Width, sz.Height);
 			}
 		}
 
 		private unsafe void GLSLForm_SizeChanged(object sender, System.EventArgs e) {
 			if (m_pGL != null) {
-				System.Drawing.Size sz1 = m_view.ClientSize;
-				System.Drawing.Size sz2 = sz1;
-				m_pGL->Draw(sz2.Width, sz2.Height);
+				System.Drawing.Size sz = m_view.ClientSize;
+				m_pGL->Draw(sz.Width, sz.Height);
 			}
 		}
 
 		private unsafe void propertyGrid1_PropertyValueChanged(object s, System.Windows.Forms.PropertyValueChangedEventArgs e) {
-			GLSLMain* pGL = m_pGL;
-			if (pGL != null) {
-				m_property.Set(pGL->Param);
+			if (m_pGL != null) {
+				m_property.Set(m_pGL->Param);
 
-				System.Drawing.Size sz1 = m_view.ClientSize;
-				System.Drawing.Size sz2 = sz1;
-				m_pGL->Draw(sz2.Width, sz2.Height);
+				System.Drawing.Size sz = m_view.ClientSize;
+				m_pGL->Draw(sz.Width, sz.Height);
 			}
 		}
 

@@ -13,8 +13,8 @@ internal class GLSLProperty {
 	public unsafe void Set(GLSLShaderParam* param) {
 		if (param != null) {
 			param->Size = m_size;
-			param->PositionX = ((float)(m_position.X)) * 0.01f;
-			param->PositionY = ((float)(m_position.Y)) * 0.01f;
+			param->PositionX = m_position.X * 0.01f;
+			param->PositionY = m_position.Y * 0.01f;
 			param->PositionZ = 0.0f;
 			param->FaceColorR = (float)(m_faceColor.R / 255.0);
 			param->FaceColorG = (float)(m_faceColor.G / 255.0);
